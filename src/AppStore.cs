@@ -1,8 +1,5 @@
 using System.CodeDom.Compiler;
 using System.Windows.Controls;
-using ZooKeeperAssistant.Common;
-using ZooKeeperAssistant.Controls;
-using ZooKeeperAssistant.Models.TreeModels;
 
 namespace ZooKeeperAssistant
 {

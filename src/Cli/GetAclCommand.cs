@@ -56,8 +56,8 @@ namespace ZooKeeperAssistant.Cli
             var task = Zk.getACLAsync(path);
             foreach (ACL acl in task.Result.Acls)
             {
-                // Each entry is rendered as scheme:id:perms.
-                res = res + acl.getId().getScheme() + ":" + acl.getId().getId() + ":" +
+                // Each entry is rendered as scheme:id:perms, one a line.
+                res = res + (res.Length == 0 ? "" : "\n") + acl.getId().getScheme() + ":" + acl.getId().getId() + ":" +
                       ConstructPermString(acl.getPerms());
             }
 
