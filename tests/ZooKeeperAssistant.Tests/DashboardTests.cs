@@ -1,16 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using Xunit;
+using ZooKeeperAssistant.CustomControls.Pages;
 using ZooKeeperAssistant.ViewModels.ZooKeeper;
 using ZooKeeperAssistant.ZooKeeper;
 
 namespace ZooKeeperAssistant.Tests
 {
     /// <summary>
-    /// The dashboard's polls: the server's stat, conf and envi replies parsed into its models.
+    /// The dashboard's polls: the server's stat, conf and envi replies parsed into its models, and
+    /// the view model that its page binds to.
     /// </summary>
-    public class FourLetterWordsTests
+    public class DashboardTests
     {
         private readonly FourLetterWords _words = new(TestServer.Host, TestServer.Port);
 
@@ -61,6 +64,19 @@ namespace ZooKeeperAssistant.Tests
             listener.Stop();
             var e = Assert.Throws<Exception>(() => new FourLetterWords("localhost", port).RunCommand("stat"));
             Assert.NotEmpty(e.Message);
+        }
+
+        [Fact]
+        public void TheViewModelRaisesPropertyChangedOnlyWhenAValueChanges()
+        {
+            var model = new DashboardViewModel();
+            var changed = new List<string>();
+            model.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            model.Version = "3.8.0";
+            model.Version = "3.8.0";
+            model.SelectedIndex = 0;
+            Assert.Equal(new[] { "Version", "SelectedIndex" }, changed);
+            Assert.Equal("3.8.0", model.Version);
         }
     }
 }
