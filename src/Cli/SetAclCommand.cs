@@ -102,7 +102,7 @@ namespace ZooKeeperAssistant.Cli
                             Log.Error("SetAclCommand命令执行失败！", e);
                             // Wait wraps server errors, so the inner message holds the actual
                             // reason.
-                            sb.Append((e.InnerException != null ? e.InnerException.Message : e.Message));
+                            sb.Append((e.InnerException != null ? e.InnerException.Message : e.Message) + "\n");
                         }
                     });
             }

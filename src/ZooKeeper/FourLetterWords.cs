@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using log4net;
 using ZooKeeperAssistant.ViewModels.ZooKeeper;
 
@@ -59,11 +60,8 @@ namespace ZooKeeperAssistant.ZooKeeper
 
         public void Close()
         {
-            if (this._socket != null)
-            {
-                this._socket.Close();
-                this._socket = null;
-            }
+            // Taking the field atomically keeps a command's own cleanup from nulling it in between.
+            Interlocked.Exchange(ref this._socket, null)?.Close();
         }
 
 
@@ -86,6 +84,8 @@ namespace ZooKeeperAssistant.ZooKeeper
 
                 int length = 0;
                 StringBuilder result = new();
+                Decoder decoder = Encoding.UTF8.GetDecoder();
+                char[] chars = new char[Encoding.UTF8.GetMaxCharCount(_buffer.Length)];
                 do
                 {
                     // Reads until the server closes the connection (Receive returns 0), so the
@@ -93,9 +93,9 @@ namespace ZooKeeperAssistant.ZooKeeper
                     length = _socket.Receive(_buffer, 0, _buffer.Length, SocketFlags.None);
                     if (length != 0)
                     {
-                        // Each chunk is decoded alone, so a multi-byte UTF-8 character split
-                        // across two chunks would decode wrongly.
-                        result.Append(Encoding.UTF8.GetString(_buffer, 0, length));
+                        // The decoder keeps a multi-byte UTF-8 character split across two chunks
+                        // until its last byte arrives.
+                        result.Append(chars, 0, decoder.GetChars(_buffer, 0, length, chars, 0));
                     }
 
                 } while (length != 0);
@@ -112,11 +112,7 @@ namespace ZooKeeperAssistant.ZooKeeper
             finally
             {
                 // Runs on both success and failure, so no socket stays open after a command.
-                if (this._socket != null)
-                {
-                    this._socket.Close();
-                    this._socket = null;
-                }
+                Interlocked.Exchange(ref this._socket, null)?.Close();
             }
         }
 

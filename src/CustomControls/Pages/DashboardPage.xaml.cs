@@ -51,6 +51,15 @@ namespace ZooKeeperAssistant.CustomControls.Pages
         /// </summary>
         private long _prevReceived = -1;
         private long _prevSent = -1;
+        /// <summary>
+        /// Time of the poll that set the previous counts. Rates are taken over the real time since
+        /// then, which differs from the interval after a stop or a frequency change.
+        /// </summary>
+        private DateTime _prevPollTime;
+        /// <summary>
+        /// 1 while a poll runs. A tick that comes before it ends is skipped, so polls never overlap.
+        /// </summary>
+        private int _polling;
 
         /// <summary>
         /// Zero or a negative value stops polling. A positive value restarts the timer with the new
@@ -333,11 +342,15 @@ namespace ZooKeeperAssistant.CustomControls.Pages
         #region EventHandle
 
         /// <summary>
-        /// One poll runs on each timer tick. It fetches stat, conf and envi, shifts every series
-        /// left by one, appends the new sample, then redraws on the UI thread.
+        /// One poll runs on each timer tick, unless the previous one still runs. It fetches stat,
+        /// conf and envi, shifts every series left by one, appends the new sample, then redraws on
+        /// the UI thread.
         /// </summary>
         private void Circle(object source, System.Timers.ElapsedEventArgs e)
         {
+            if (System.Threading.Interlocked.Exchange(ref _polling, 1) == 1)
+                return;
+
             try
             {
                 var now = DateTime.Now;
@@ -375,10 +388,10 @@ namespace ZooKeeperAssistant.CustomControls.Pages
                 // and while the counter reads 0.
                 if (_prevReceived > 0)
                 {
-                    // The counter delta is converted to a per-second rate using the current
-                    // interval. For example, 1200 more packets over 4000 ms gives 1200 / 4000 *
-                    // 1000 = 300 per second.
-                    var preSecondReceived = (tempValue - _prevReceived) * 1d / TimerInterval * 1000;
+                    // The counter delta is converted to a per-second rate using the time since
+                    // the previous poll. For example, 1200 more packets over 4000 ms gives 1200 /
+                    // 4000 * 1000 = 300 per second.
+                    var preSecondReceived = (tempValue - _prevReceived) * 1d / (now - _prevPollTime).TotalMilliseconds * 1000;
                     Array.Copy(_dashboardViewModel.PreSecondReceivedDataPoints, 1, _dashboardViewModel.PreSecondReceivedDataPoints, 0, _dashboardViewModel.PreSecondReceivedDataPoints.Length - 1);
                     _dashboardViewModel.PreSecondReceivedDataPoints[_dashboardViewModel.PreSecondReceivedDataPoints.Length - 1] = preSecondReceived;
                 }
@@ -392,12 +405,13 @@ namespace ZooKeeperAssistant.CustomControls.Pages
 
                 if (_prevSent > 0)
                 {
-                    var preSecondSent = (tempValue - _prevSent) * 1d / TimerInterval * 1000;
+                    var preSecondSent = (tempValue - _prevSent) * 1d / (now - _prevPollTime).TotalMilliseconds * 1000;
                     Array.Copy(_dashboardViewModel.PreSecondSentDataPoints, 1, _dashboardViewModel.PreSecondSentDataPoints, 0, _dashboardViewModel.PreSecondSentDataPoints.Length - 1);
                     _dashboardViewModel.PreSecondSentDataPoints[_dashboardViewModel.PreSecondSentDataPoints.Length - 1] = preSecondSent;
                 }
 
                 _prevSent = tempValue;
+                _prevPollTime = now;
 
                 var latency = _serverTabViewModel.ServerModel.StatModel.Latency;
                 // Latency is read as three "/"-separated parts, used as min, avg and max in that
@@ -452,6 +466,10 @@ namespace ZooKeeperAssistant.CustomControls.Pages
                 // "Stop" through the two-way binding.
                 TimerInterval = -1;
                 _dashboardViewModel.SelectedIndex = 3;
+            }
+            finally
+            {
+                System.Threading.Interlocked.Exchange(ref _polling, 0);
             }
         }
 
