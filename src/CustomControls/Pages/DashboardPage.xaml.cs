@@ -89,7 +89,7 @@ namespace ZooKeeperAssistant.CustomControls.Pages
 
         #endregion
 
-        #region Constructored
+        #region Constructor
 
         public DashboardPage(ServerTabViewModel serverTabViewModel)
         {
@@ -391,7 +391,7 @@ namespace ZooKeeperAssistant.CustomControls.Pages
                     // The counter delta is converted to a per-second rate using the time since
                     // the previous poll. For example, 1200 more packets over 4000 ms gives 1200 /
                     // 4000 * 1000 = 300 per second.
-                    var preSecondReceived = (tempValue - _prevReceived) * 1d / (now - _prevPollTime).TotalMilliseconds * 1000;
+                    var preSecondReceived = (tempValue - _prevReceived) / (now - _prevPollTime).TotalMilliseconds * 1000;
                     Array.Copy(_dashboardViewModel.PreSecondReceivedDataPoints, 1, _dashboardViewModel.PreSecondReceivedDataPoints, 0, _dashboardViewModel.PreSecondReceivedDataPoints.Length - 1);
                     _dashboardViewModel.PreSecondReceivedDataPoints[_dashboardViewModel.PreSecondReceivedDataPoints.Length - 1] = preSecondReceived;
                 }
@@ -405,7 +405,7 @@ namespace ZooKeeperAssistant.CustomControls.Pages
 
                 if (_prevSent > 0)
                 {
-                    var preSecondSent = (tempValue - _prevSent) * 1d / (now - _prevPollTime).TotalMilliseconds * 1000;
+                    var preSecondSent = (tempValue - _prevSent) / (now - _prevPollTime).TotalMilliseconds * 1000;
                     Array.Copy(_dashboardViewModel.PreSecondSentDataPoints, 1, _dashboardViewModel.PreSecondSentDataPoints, 0, _dashboardViewModel.PreSecondSentDataPoints.Length - 1);
                     _dashboardViewModel.PreSecondSentDataPoints[_dashboardViewModel.PreSecondSentDataPoints.Length - 1] = preSecondSent;
                 }
